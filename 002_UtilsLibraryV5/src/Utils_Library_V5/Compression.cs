@@ -18,7 +18,7 @@ namespace BelroTia
     ///     32 bit integer indicating the length of the uncompressed data, 2 for MiniLZO.
     ///     
     /// </summary>
-    public class RENVINIXCompression
+    public class MATCompression
     {
 
         #region Buffer Merge/Split Utilities

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Xml;
 
 namespace MATCommunicationClientLibrary
 {
@@ -16,5 +17,21 @@ namespace MATCommunicationClientLibrary
     public DateTime lastAutologinTime = DateTime.MinValue;
     public bool loggedIn = false;
 
+  }
+
+  /// <summary>
+  /// Logoff notification: <MATLOGOFF code="-1" reason="..." />
+  /// </summary>
+  [ComVisible(false)]
+  class MATLogoffData
+  {
+    public int code = 0;
+
+    public MATLogoffData(String xmlData)
+    {
+      XmlDocument xmlDoc = new XmlDocument();
+      xmlDoc.LoadXml(xmlData);
+      code = Int32.Parse(xmlDoc.DocumentElement.GetAttribute("code"));
+    }
   }
 }
