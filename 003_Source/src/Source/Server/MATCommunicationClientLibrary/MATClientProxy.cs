@@ -45,9 +45,12 @@ internal class MATClientProxy : MATServiceClient
         binding.Security.Mode = SecurityMode.None;
 
         // buffer tag.
-        binding.ReliableSession.Ordered = false;
+        if (binding.ReliableSession != null)
+        {
+            binding.ReliableSession.Ordered = false;
 
-        binding.ReliableSession.Enabled = false;
+            binding.ReliableSession.Enabled = false;
+        }
 
         // session tag
         binding.TransactionFlow = false;

@@ -11,7 +11,7 @@ using System.ServiceModel.Channels;
 [GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 [System.Runtime.InteropServices.ComVisible(false)]
-public class MATServiceClient : ClientBase<IMATService>, IMATService
+public class MATServiceClient : DuplexClientBase<IMATService>, IMATService
 {
 
     /// <summary>

@@ -367,6 +367,7 @@ namespace MATCommunicationClientLibrary
           int ret = matClient.Logout();
           if (ret >= 0)
           {
+            autologinData.loggedIn = false;
             LogDebug("LOGOUT", String.Format("Logout OK ({0})", ret));
             return true;
           }
@@ -423,7 +424,7 @@ namespace MATCommunicationClientLibrary
       }
       try
       {
-        int ret = matClient.PingServer(MATCompression.Compress(xmlData));
+        int ret = matClient.PongServer(MATCompression.Compress(xmlData));
         if (ret >= 0)
         {
           LogDebug("PONGSERVER", String.Format("PongServer OK ({0}) [{1}]", ret, xmlData));
