@@ -81,8 +81,13 @@ namespace MATCommunicationClientLibrary.Tests
             TestClient client = new TestClient();
             string userData;
             Assert.True(client.Client.Login(name, name + "-pw", 1, "<MATLOGIN />", out userData));
-            client.Id = int.Parse(XElement.Parse(userData).Attribute("id").Value);
+            client.Id = Attribute(userData, "id");
             return client;
+        }
+
+        public static int Attribute(string xml, string name)
+        {
+            return int.Parse(XElement.Parse(xml).Attribute(name).Value);
         }
 
         private void Add(string text)

@@ -1,5 +1,6 @@
 // What a host program does with the library: point it at the MAT front end, log two users in,
-// have one ping the other and the other answer, print what comes back and the events, log out.
+// have one ping the other and the other answer, send a message and answer it, print what comes back and
+// the events, log out.
 //
 //   mono MATExample.exe [frontEndAddress]
 //
@@ -37,8 +38,11 @@ class Program
         MATClient alice = NewClient("alice");
         MATClient bob = NewClient("bob");
         AutoResetEvent bobPinged = new AutoResetEvent(false), alicePonged = new AutoResetEvent(false);
+        AutoResetEvent bobGotMessage = new AutoResetEvent(false), aliceGotAnswer = new AutoResetEvent(false);
         bob.OnMATPingUser += (id, xml) => bobPinged.Set();
         alice.OnMATPongUser += (id, xml) => alicePonged.Set();
+        bob.OnMATMessageStatusChange += (peer, id, type, status, xml) => bobGotMessage.Set();
+        alice.OnMATMessageStatusChange += (peer, id, type, status, xml) => aliceGotAnswer.Set();
 
         string aliceData, bobData;
         if (!alice.Login("alice", "alice-pw", 1, "<MATLOGIN />", out aliceData) || !bob.Login("bob", "bob-pw", 1, "<MATLOGIN />", out bobData))
@@ -55,6 +59,14 @@ class Program
         bobPinged.WaitOne(10000);
         Console.WriteLine("bob PongUser: {0}", bob.PongUser(aliceId, "<PONG text=\"hello alice\" />"));
         alicePonged.WaitOne(10000);
+
+        string messageData, answerData;
+        Console.WriteLine("alice NewMessage: {0}", alice.NewMessage(bobId, 1, "<TEXT>Lunch at noon?</TEXT>", out messageData));
+        Console.WriteLine("  {0}", messageData);
+        bobGotMessage.WaitOne(10000);
+        int messageId = int.Parse(XElement.Parse(messageData).Attribute("id").Value);
+        Console.WriteLine("bob MessageResponse: {0}", bob.MessageResponse(messageId, 1, "<TEXT>Yes, see you there.</TEXT>", out answerData));
+        aliceGotAnswer.WaitOne(10000);
 
         Console.WriteLine("alice Logout: {0}", alice.Logout());
         Console.WriteLine("bob Logout: {0}", bob.Logout());

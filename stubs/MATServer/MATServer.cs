@@ -9,6 +9,7 @@
 using System;
 using System.IO;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.Threading;
 using MATCommunicationClientLibrary.MATCommunicationService;
 using MATCommunicationClientLibrary.MATFrontEnd;
@@ -54,8 +55,10 @@ namespace MATServer
 
         public void Start()
         {
-            MATService.Data = new MATServerData(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "accounts.txt"));
+            MATService.Data = new MATServerData(Path.Combine(Path.GetDirectoryName(typeof(MATServer).Assembly.Location), "accounts.txt"));
             serviceHost = new ServiceHost(typeof(MATService));
+            // Mono's default allows 10 sessions, and it ends none at Logout.
+            serviceHost.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 10000, MaxConcurrentInstances = 10000 });
             serviceHost.AddServiceEndpoint(typeof(IMATService), new NetTcpBinding(SecurityMode.None),
                 string.Format("net.tcp://localhost:{0}/IMATService", serverPort));
             serviceHost.Open();
