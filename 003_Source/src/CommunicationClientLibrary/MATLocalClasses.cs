@@ -20,7 +20,7 @@ namespace MATCommunicationClientLibrary
   }
 
   /// <summary>
-  /// Logoff notification: <MATLOGOFF code="-1" reason="..." />
+  /// Logoff notification: the code attribute of its MATLOGOFF element
   /// </summary>
   [ComVisible(false)]
   class MATLogoffData
