@@ -63,7 +63,7 @@ namespace MATCommunicationClientLibrary.Tests
 
                 Assert.False(client.Client.KeepAlive());
                 Assert.False(client.Client.Logout());
-                Assert.DoesNotContain(client.Events, e => e.Contains("EXCEPTION"));
+                Assert.DoesNotContain(client.Events, e => e.Contains("FAILED") || e.Contains("EXCEPTION"));
             }
         }
 
