@@ -115,6 +115,7 @@ namespace MATCommunicationClientLibrary.Tests
                     Registry.CurrentUser.CreateSubKey(@"Software\BelroTia\Proxies").SetValue(handedOut, "localhost:" + fixture.ServerPort);
                     Assert.True(client.Client.Login("erin", "erin-pw", 1, "<MATLOGIN />", out userData));
                 }
+                Assert.Null(new BelroTia.RegistryHandler("Proxies").GetValue("localhost:1", null));
             }
             finally
             {

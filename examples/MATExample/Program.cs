@@ -33,7 +33,10 @@ class Program
     static int Main(string[] args)
     {
         string frontEndAddress = args.Length > 0 ? args[0] : "http://localhost:8731/MATFrontend/MATFrontEnd.svc";
-        Registry.CurrentUser.CreateSubKey(@"Software\BelroTia\AWS").SetValue("FrontEndAddress", frontEndAddress);
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\BelroTia\AWS"))
+        {
+            key.SetValue("FrontEndAddress", frontEndAddress);
+        }
 
         MATClient alice = NewClient("alice");
         MATClient bob = NewClient("bob");

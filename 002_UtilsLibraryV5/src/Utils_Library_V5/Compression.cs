@@ -65,7 +65,7 @@ namespace BelroTia
             {
                 return false;
             }
-            if (buffer.Length < 5)
+            if (buffer.Length < 4)
             {
                 return false;
             }
@@ -107,7 +107,7 @@ namespace BelroTia
             {
                 return null;
             }
-            return System.Text.Encoding.Default.GetBytes(str);
+            return System.Text.Encoding.UTF8.GetBytes(str);
         }
 
 
@@ -122,7 +122,7 @@ namespace BelroTia
             {
                 return null;
             }
-            return System.Text.Encoding.Default.GetString(dBytes);
+            return System.Text.Encoding.UTF8.GetString(dBytes);
         }
         #endregion Data Type Conversions
 

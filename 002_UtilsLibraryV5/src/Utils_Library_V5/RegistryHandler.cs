@@ -30,7 +30,7 @@ namespace BelroTia
                 {
                     return defaultValue;
                 }
-                return key.GetValue(name, defaultValue).ToString();
+                return key.GetValue(name, defaultValue)?.ToString();
             }
         }
     }
