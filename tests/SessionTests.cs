@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Microsoft.Win32;
 using Xunit;
@@ -52,6 +55,34 @@ namespace MATCommunicationClientLibrary.Tests
             {
                 Assert.True(client.Client.KeepAlive());
             }
+
+            // A host that subscribes to no event.
+            MATClient quiet = new MATClient();
+            string userData;
+            Assert.True(quiet.GuestLogin("quiet", 1, "<MATLOGIN />", out userData));
+            Assert.True(quiet.KeepAlive());
+            Assert.True(quiet.Logout());
+        }
+
+        [Fact]
+        public void AReleasedClientIsDestroyed()
+        {
+            List<string> log = new List<string>();
+            ReleaseAClient(log);
+
+            for (int i = 0; i < 5 && !log.Exists(text => text.EndsWith("Client destroyed.")); i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+            Assert.Contains(log, text => text.EndsWith("Client destroyed."));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ReleaseAClient(List<string> log)
+        {
+            MATClient client = new MATClient();
+            client.OnMATClientLogInfo += (level, text) => { lock (log) log.Add(text); };
         }
 
         [Fact]

@@ -246,7 +246,7 @@ namespace MATCommunicationClientLibrary
     protected virtual void HandleLogoff(String xmlData)
     {
       var logoutDelegate = OnMATLoggedOffTargetDelegate;
-      logoutDelegate(xmlData);
+      if (logoutDelegate != null) logoutDelegate(xmlData);
     }
 
 

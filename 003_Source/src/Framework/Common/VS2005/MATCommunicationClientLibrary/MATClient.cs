@@ -50,12 +50,28 @@ namespace MATCommunicationClientLibrary
       matFrontend = null;
 
       System.Timers.Timer keepAliveTimer = new System.Timers.Timer( KEEPALIVE_INTERVAL_SECS*1000 );
-      keepAliveTimer.Elapsed += new ElapsedEventHandler(keepAliveTimerFunction);
+      keepAliveTimer.Elapsed += WeakTimerHandler(this, true);
       keepAliveTimer.Start();
       System.Timers.Timer autologinTimer = new System.Timers.Timer( AUTOLOGIN_INTERVAL_SECS*1000 );
-      autologinTimer.Elapsed += new ElapsedEventHandler(autologinTimerFunction);
+      autologinTimer.Elapsed += WeakTimerHandler(this, false);
       autologinTimer.AutoReset = false;
       autologinTimer.Start();
+    }
+
+    /// <summary>
+    /// Timer handler that reaches the client through a weak reference, so that the timers do not keep a released
+    /// client alive; once the client is gone, the timer is disposed.
+    /// </summary>
+    private static ElapsedEventHandler WeakTimerHandler(MATClient client, bool keepAlive)
+    {
+      WeakReference weakClient = new WeakReference(client);
+      return delegate(object source, ElapsedEventArgs e)
+      {
+        MATClient target = (MATClient)weakClient.Target;
+        if (target == null) ((System.Timers.Timer)source).Dispose();
+        else if (keepAlive) target.keepAliveTimerFunction(source, e);
+        else target.autologinTimerFunction(source, e);
+      };
     }
 
     ~MATClient()
@@ -221,7 +237,7 @@ namespace MATCommunicationClientLibrary
           if (timerDelaySeconds > 20) timerDelaySeconds = 20;
           
           System.Timers.Timer autologinTimer = new System.Timers.Timer(timerDelaySeconds*1000);
-          autologinTimer.Elapsed += new ElapsedEventHandler(autologinTimerFunction);
+          autologinTimer.Elapsed += WeakTimerHandler(this, false);
           autologinTimer.AutoReset = false;
           autologinTimer.Start();
         }
