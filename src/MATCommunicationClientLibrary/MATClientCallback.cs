@@ -313,35 +313,35 @@ namespace MATCommunicationClientLibrary
     public void OnCallStatusChange(Int32 peer_user_id, Int32 call_id, Int32 call_type, Int32 new_status, byte[] data)
     {
     	OnClientLogInfo(0, "IMATServiceCallback::OnCallStatusChange CALLED");
-      string unznData = "";
+      string xmlData = "";
       byte[] sdpComponent = null;
-      byte[] neCompnent = null;
+      byte[] neComponent = null;
       try
       {
         try
         {
           if (data != null)
           {
-            if (BelroTia.MATCompression.SplitBuffers(data, out sdpComponent, out neCompnent))
+            if (BelroTia.MATCompression.SplitBuffers(data, out sdpComponent, out neComponent))
             {
               if (sdpComponent != null)
-                unznData += BelroTia.MATCompression.DecompressString(sdpComponent);
+                xmlData += BelroTia.MATCompression.DecompressString(sdpComponent);
 
-              if (neCompnent != null)
+              if (neComponent != null)
               {
-                if (unznData.EndsWith("</MATCALL>"))
+                if (xmlData.EndsWith("</MATCALL>"))
                 {
-                  unznData = unznData.Replace("</MATCALL>", BelroTia.MATCompression.DecompressString(neCompnent) + "</MATCALL>");
+                  xmlData = xmlData.Replace("</MATCALL>", BelroTia.MATCompression.DecompressString(neComponent) + "</MATCALL>");
                 }
                 else
                 {
-                  unznData += BelroTia.MATCompression.DecompressString(neCompnent);
+                  xmlData += BelroTia.MATCompression.DecompressString(neComponent);
                 }
               }
             }
             else
             {
-              unznData = BelroTia.MATCompression.DecompressString(data);
+              xmlData = BelroTia.MATCompression.DecompressString(data);
             }
           }
         }
@@ -350,14 +350,14 @@ namespace MATCommunicationClientLibrary
           OnClientLogInfo(997, String.Format("IMATServiceCallback::OnCallStatusChange Exception: {0} - {1}", ex.Message, ex.StackTrace));
         }
         // In case of null pass it as blank to xmlData element
-        if (unznData == null)
-          unznData = "";
+        if (xmlData == null)
+          xmlData = "";
         // Call the OnMATCallStatusChangeTargetDelegate
-        OnMATCallStatusChangeTargetDelegate(peer_user_id, call_id, call_type, new_status, unznData);
+        OnMATCallStatusChangeTargetDelegate(peer_user_id, call_id, call_type, new_status, xmlData);
       }
       catch (Exception e)
       {
-        OnClientLogInfo(998, String.Format("IMATServiceCallback::OnCallStatusChange ({2}) Exception: {0} - {1}", e.Message, e.StackTrace, unznData));
+        OnClientLogInfo(998, String.Format("IMATServiceCallback::OnCallStatusChange ({2}) Exception: {0} - {1}", e.Message, e.StackTrace, xmlData));
       }
       OnClientLogInfo(0, "IMATServiceCallback::OnCallStatusChange COMPLETED");
     }
