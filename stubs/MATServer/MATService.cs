@@ -107,6 +107,8 @@ namespace MATServer
         private const string RELATION = "MATRELATION";
 
         internal static MATServerData Data;
+        // Mono's WCF caches its serializers without a lock: callbacks go out one at a time.
+        private static readonly object SendLock = new object();
         private readonly IMATServiceCallback callback = OperationContext.Current.GetCallbackChannel<IMATServiceCallback>();
         private MATUser user;
 
@@ -120,7 +122,10 @@ namespace MATServer
         {
             try
             {
-                send(callback);
+                lock (SendLock)
+                {
+                    send(callback);
+                }
             }
             catch (Exception)
             {
